@@ -1,0 +1,48 @@
+namespace BrasaVia.VillaManager.Model.Accounting
+{
+    /// <summary>
+    /// One income category line of a payment.
+    /// </summary>
+    public class PaymentJournalItem
+    {
+        [PersistedState]
+        [DefaultOutput]
+        [Required]
+        [Filter(typeof(Meta.Security.Filter.Accounting.IncomeCategoriesForActivity))]
+        public virtual JournalCategory Category { get; set; }
+
+        [PropertyContext("currency")]
+        [PersistedState]
+        [DefaultOutput]
+        [FormatString("{0:C0}")]
+        public virtual decimal ReceivedAmount { get; set; }
+
+        [PropertyContext("currency")]
+        [PersistedState]
+        [FormatString("{0:C0}")]
+        public virtual decimal GrossAmount { get; set; }
+
+        /// <summary>
+        /// Identity is category plus received amount; GrossAmount is ignored, so two items
+        /// differing only in gross count as equal in a set. Category must be set.
+        /// </summary>
+        public override int GetHashCode()
+        {
+            return $"{Category.ID}|{ReceivedAmount}".GetHashCode();
+        }
+
+        public override bool Equals(object obj)
+        {
+            if (obj == null)
+                return false;
+
+            // Compares hashes of any object type, not only items of this class.
+            return obj.GetHashCode() == GetHashCode();
+        }
+
+        public override string ToString()
+        {
+            return $"{ReceivedAmount:c} on {Category}";
+        }
+    }
+}

@@ -1,0 +1,24 @@
+using CALRIBEX.LANVARO.Model;
+using CALRIBEX.LANVARO.Model.Accounting;
+using CALRIBEX.LANVARO.Model.Summary;
+using CALRIBEX.LANVARO.Module.DocumentGeneration;
+using CALRIBEX.LANVARO.Model.Financial;
+using CALRIBEX.LANVARO.Module.CRM;
+using CALRIBEX.LANVARO.Module.Accounting;
+
+namespace CALRIBEX.LANVARO.Meta.Dashboard
+{
+    /// <summary>
+    /// Adds the accountant's standing lists to the dashboard.
+    /// </summary>
+    public class AccountantDashboard : IDashboardContentProvider
+    {
+        public void SetDetails(DashboardData context)
+        {
+            // Both lists treat Open and Processing as still pending, so anything in another status
+            // drops off the dashboard.
+            context.RegisterQuery<Expense>( "Filed expenses", "These expenses have been filed that still await approval.", "Status.Status == \"Open\" || Status.Status == \"Processing\"" );
+            context.RegisterQuery<Payment>( "Waiting for payment", "These sent invoices are still waiting to get paid.", "Status.Status == \"Open\" || Status.Status == \"Processing\"" );
+        }
+    }
+}

@@ -1,0 +1,32 @@
+using System;
+using System.Linq;
+using CALRIBEX.LANVARO.Model;
+using CALRIBEX.LANVARO.Model.Accounting;
+using CALRIBEX.LANVARO.Statistics;
+
+namespace CALRIBEX.LANVARO.Meta.Reporting
+{
+    public class LiabilityReport : IReportGenerator
+    {
+        public Report Generate(ContentPointer pointer, DateTime start, DateTime end, string channel)
+        {
+            Report report = new Report();
+            report.ValueFormatString = "{0:C0}";
+
+            // Only liability ledgers are selected, despite the asset naming.
+            var assets = EntityStore.Query<Ledger>().Where(i => i.Type.IsLiability).OrderBy(i => i.Name);
+
+            // One single-value data set per ledger, holding its balance on end; the total is their
+            // sum.
+            foreach (var asset in assets)
+            {
+                var dataSet = report.AddDataSet(asset.Name);
+                var total = (double)asset.GetBalanceOnDay(end);
+                dataSet.AddValue(total);
+                report.TotalAmount += total;
+            }
+
+            return report;
+        }
+    }
+}
