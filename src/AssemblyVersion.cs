@@ -1,3 +1,5 @@
+[assembly: System.Reflection.AssemblyVersion(AssemblyVersion.MAJOR_VERSION + "." + AssemblyVersion.MINOR_VERSION + "." + AssemblyVersion.REVISION_VERSION)]
+
 /// <summary>
 /// Version parts for the assembly. RELEASE_TYPE stays empty.
 /// </summary>

@@ -1,10 +1,5 @@
 using CALRIBEX.LANVARO.Model;
 using CALRIBEX.LANVARO.Model.Accounting;
-using CALRIBEX.LANVARO.Model.Summary;
-using CALRIBEX.LANVARO.Module.DocumentGeneration;
-using CALRIBEX.LANVARO.Model.Financial;
-using CALRIBEX.LANVARO.Module.CRM;
-using CALRIBEX.LANVARO.Module.Accounting;
 
 namespace CALRIBEX.LANVARO.Meta.Dashboard
 {

@@ -1,11 +1,7 @@
 using System;
-using CALRIBEX.LANVARO.Display;
-using CALRIBEX.LANVARO.Module.Content;
 using CALRIBEX.LANVARO.Module;
 using CALRIBEX.LANVARO.Mapping;
 using CALRIBEX.LANVARO.Model;
-using CALRIBEX.LANVARO.Settings;
-using CALRIBEX.LANVARO.Model.Frontend;
 using CALRIBEX.LANVARO.Statistics;
 using CALRIBEX.LANVARO.Meta.Sorter;
 using CALRIBEX.LANVARO.Meta.Statistics;
@@ -17,8 +13,6 @@ using CALRIBEX.LANVARO.Meta.Security.Profile;
 using CALRIBEX.LANVARO.Meta.Bot.DocumentProcessor;
 using CALRIBEX.LANVARO.Model.Accounting;
 using CALRIBEX.LANVARO.Module.Telegram;
-using CALRIBEX.LANVARO.Settings.Policy;
-using CALRIBEX.LANVARO.UI.Module;
 using CALRIBEX.LANVARO.Meta.Workflow;
 
 namespace CALRIBEX.LANVARO.Meta.Module
@@ -105,6 +99,8 @@ namespace CALRIBEX.LANVARO.Meta.Module
             mapping.Security.RegisterClaim<NonLiabilityLedgerClaim>();
             mapping.Security.RegisterClaim<NonAssetLedgerClaim>();
             mapping.Security.RegisterClaim<NonEquityLedgerClaim>();
+            mapping.Security.RegisterClaim<LedgerBalanceNotZeroClaim>();
+            mapping.Security.RegisterClaim<ProcessingExpenseClaim>();
 
             // register reports
             mapping.Statistics.RegisterReportGenerator<AssetProgressReport>();

@@ -4,7 +4,6 @@ using System.Linq;
 
 using CALRIBEX.LANVARO.Model;
 using CALRIBEX.LANVARO.Model.Accounting;
-using CALRIBEX.LANVARO.Model.Meetings;
 
 namespace CALRIBEX.LANVARO.Meta.Reporting
 {

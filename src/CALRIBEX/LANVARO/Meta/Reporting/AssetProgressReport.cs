@@ -2,12 +2,8 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 
-using LANVARO.Entity;
 using CALRIBEX.LANVARO.Model;
-using CALRIBEX.LANVARO.Model.Meetings;
 using CALRIBEX.LANVARO.Model.Accounting;
-using CALRIBEX.LANVARO.Meta.Accounting;
-using Component.Tasks;
 
 using CALRIBEX.LANVARO.Statistics;
 
@@ -29,7 +25,8 @@ namespace CALRIBEX.LANVARO.Meta.Reporting
 
             List<DateTime> days = new List<DateTime>();
 
-            // One label and one value per day, both ends inclusive.
+            // One label and one value per day, both ends inclusive; if end is before start, the chart
+            // is empty.
             for (var i = start.Date; i <= end.Date; i = i.AddDays(1))
             {
                 report.AddLabel(i.ToString("d MMMM"));

@@ -1,12 +1,8 @@
 using System;
 using System.Linq;
 
-using LANVARO.Entity;
 using CALRIBEX.LANVARO.Model;
-using CALRIBEX.LANVARO.Model.Meetings;
 using CALRIBEX.LANVARO.Model.Accounting;
-using CALRIBEX.LANVARO.Meta.Accounting;
-using Component.Tasks;
 
 using CALRIBEX.LANVARO.Statistics;
 

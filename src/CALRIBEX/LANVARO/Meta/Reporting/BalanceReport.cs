@@ -2,8 +2,6 @@ using System;
 using System.Linq;
 using CALRIBEX.LANVARO.Model;
 using CALRIBEX.LANVARO.Model.Accounting;
-using CALRIBEX.LANVARO.Model.General;
-using CALRIBEX.LANVARO.Model.Party;
 using CALRIBEX.LANVARO.Statistics;
 
 namespace CALRIBEX.LANVARO.Meta.Reporting

@@ -1,10 +1,7 @@
 using System;
 using System.Linq;
-using CALRIBEX.LANVARO.Display;
 using CALRIBEX.LANVARO.Model;
 using CALRIBEX.LANVARO.Model.Accounting;
-using CALRIBEX.LANVARO.Model.Frontend;
-using CALRIBEX.LANVARO.Module.Content;
 using CALRIBEX.LANVARO.Statistics;
 
 namespace CALRIBEX.LANVARO.Meta.Reporting

@@ -8,7 +8,7 @@ namespace CALRIBEX.LANVARO.Meta.Statistics
     /// Accounting dashboard: a balance KPI first, then assets and liabilities, each shown as a line
     /// chart over time and a breakdown by category.
     /// </summary>
-    public class AccountingStatisticsGenerator : StatisticsProvider
+    public partial class AccountingStatisticsGenerator : StatisticsProvider
     {
         public override IEnumerable<StatisticsContent> GetContent()
         {

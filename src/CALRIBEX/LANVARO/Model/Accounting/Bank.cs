@@ -1,8 +1,4 @@
 using CALRIBEX.LANVARO.Model.Attribute;
-using CALRIBEX.LANVARO.Model.Communication;
-using CALRIBEX.LANVARO.Model.Financial;
-using CALRIBEX.LANVARO.Model.Manufacturing;
-using CALRIBEX.LANVARO.Model.Security;
 using CALRIBEX.LANVARO.Model;
 using CALRIBEX.LANVARO.Model.CRM;
 

@@ -3,14 +3,10 @@ using System.Linq;
 using System.Collections;
 using System.Collections.Generic;
 using CALRIBEX.LANVARO.Model;
-using CALRIBEX.LANVARO.Model.Security;
 using CALRIBEX.LANVARO.Model.Telegram;
 using CALRIBEX.LANVARO.Model.Attribute;
-using CALRIBEX.LANVARO.Model.Contacts;
-using CALRIBEX.LANVARO.Model.HumanTask;
 using CALRIBEX.LANVARO.Meta.Module;
 using System.IO;
-using CALRIBEX.LANVARO.Utilities;
 using System.Text;
 
 namespace CALRIBEX.LANVARO.Model.Accounting

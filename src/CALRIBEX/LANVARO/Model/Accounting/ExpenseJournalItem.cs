@@ -1,12 +1,8 @@
 using CALRIBEX.LANVARO.Model.Attribute;
-using CALRIBEX.LANVARO.Model.Communication;
-using CALRIBEX.LANVARO.Model.Financial;
-using CALRIBEX.LANVARO.Model.Manufacturing;
 using System;
 using CALRIBEX.LANVARO.Model;
 using System.Linq;
 using CALRIBEX.LANVARO.Model.CRM;
-using CALRIBEX.LANVARO.Model.Attendance;
 using CALRIBEX.LANVARO.Meta.Security.Filter.Accounting;
 
 namespace CALRIBEX.LANVARO.Model.Accounting

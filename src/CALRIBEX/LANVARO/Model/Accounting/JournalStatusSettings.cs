@@ -1,15 +1,8 @@
 using CALRIBEX.LANVARO.Model.Attribute;
-using CALRIBEX.LANVARO.Model.Communication;
-using CALRIBEX.LANVARO.Model.Financial;
-using CALRIBEX.LANVARO.Model.Manufacturing;
 using System;
 using CALRIBEX.LANVARO.Model;
 using CALRIBEX.LANVARO.Model.CRM;
 using CALRIBEX.LANVARO.Model.Telegram;
-using CALRIBEX.LANVARO.Model.Security;
-using CALRIBEX.LANVARO.Model.Hospitality;
-using CALRIBEX.LANVARO.Model.Hospitality.Menu;
-using CALRIBEX.LANVARO.Model.Hospitality.Location;
 using CALRIBEX.LANVARO.Meta.Security.Filter.Accounting;
 
 namespace CALRIBEX.LANVARO.Model.Accounting

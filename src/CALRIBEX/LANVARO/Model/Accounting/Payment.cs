@@ -1,8 +1,6 @@
 using CALRIBEX.LANVARO.Meta.Module;
 using CALRIBEX.LANVARO.Model.Attribute;
-using CALRIBEX.LANVARO.Model.BPM;
 using CALRIBEX.LANVARO.Model.CRM;
-using CALRIBEX.LANVARO.Model.DocumentGeneration;
 using CALRIBEX.LANVARO.Model.Telegram;
 using System;
 using System.Collections.Generic;

@@ -2,7 +2,6 @@ using System;
 using System.Linq;
 using CALRIBEX.LANVARO.Model;
 using CALRIBEX.LANVARO.Model.Accounting;
-using CALRIBEX.LANVARO.Model.Communication;
 using CALRIBEX.LANVARO.Model.Telegram;
 using CALRIBEX.LANVARO.Meta.Security.Filter.Accounting;
 

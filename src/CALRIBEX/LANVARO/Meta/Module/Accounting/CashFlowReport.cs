@@ -25,9 +25,9 @@ namespace CALRIBEX.LANVARO.Meta.Module.Accounting
         {
             _organisation = organisation;
             _start = new DateTime( year, 1, 1,0,0,0, DateTimeKind.Utc );
-            // The end is the last day of the year at midnight, so with an inclusive range a 2023
-            // report runs 1 Jan 2023 to 31 Dec 2023 00:00.
-            _end = new DateTime( year + 1, 1, 1, 0, 0, 0, DateTimeKind.Utc ).AddDays(-1);
+            // The end is 1 January of the next year, which the period queries leave out, so a 2023
+            // report runs 1 Jan 2023 up to and including 31 Dec 2023.
+            _end = new DateTime( year + 1, 1, 1, 0, 0, 0, DateTimeKind.Utc );
             // The previous-year bounds are set here but no rendering method reads them, so the
             // table shows only one year column.
             _previousStart = _start.AddYears( -1 );
