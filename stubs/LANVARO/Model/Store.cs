@@ -1,0 +1,221 @@
+// Stand-in for the platform: the in-memory store behind EntityStore, PocoStore and EntityHelper.
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Linq;
+using System.Linq.Expressions;
+
+namespace CALRIBEX.LANVARO.Model
+{
+    public static class EntityStore
+    {
+        /// <summary>
+        /// All stored entities of type T, a base class or an interface included; each run of the
+        /// query reads the store as it is then.
+        /// </summary>
+        public static IQueryable<T> Query<T>()
+        {
+            return Application.Current.Store.Query<T>();
+        }
+
+        public static T Load<T>(long id) where T : IEntity
+        {
+            return Query<T>().SingleOrDefault(i => i.ID == id);
+        }
+    }
+
+    public static class PocoStore
+    {
+        public static IQueryable<T> Query<T>()
+        {
+            return Application.Current.Store.Query<T>();
+        }
+    }
+
+    public static class EntityHelper
+    {
+        public static void Save(Entity entity)
+        {
+            Save(entity, true);
+        }
+
+        /// <summary>
+        /// The stand-in does not check required members, so validate changes nothing here.
+        /// </summary>
+        public static void Save(Entity entity, bool validate)
+        {
+            Application.Current.Store.Save(entity);
+        }
+
+        public static void Delete(Entity entity)
+        {
+            entity.OnBeforeDelete();
+            Application.Current.Store.Remove(entity);
+        }
+    }
+
+    /// <summary>
+    /// One application's data, kept in memory.
+    /// </summary>
+    internal class DataStore
+    {
+        private readonly List<object> _items = new List<object>();
+        private long _lastId;
+        private DateTime _lastCreated;
+
+        internal IQueryable<T> Query<T>()
+        {
+            return new StoreQuery<T>(new StoreQueryProvider(this));
+        }
+
+        internal IQueryable<T> Snapshot<T>()
+        {
+            return _items.OfType<T>().ToList().AsQueryable();
+        }
+
+        internal void Add(object item)
+        {
+            if (!_items.Contains(item))
+                _items.Add(item);
+        }
+
+        internal void Remove(object item)
+        {
+            _items.Remove(item);
+        }
+
+        /// <summary>
+        /// A new entity gets its CreatedDate and ID, then OnCreating runs, then OnSaving; creation
+        /// times always increase, so entities made in the same tick stay in order.
+        /// </summary>
+        internal void Save(Entity entity)
+        {
+            if (!entity.IsSaved)
+            {
+                var now = DateTime.UtcNow;
+                _lastCreated = now > _lastCreated ? now : _lastCreated.AddTicks(1);
+                entity.CreatedDate = _lastCreated;
+                entity.ID = ++_lastId;
+                entity.OnCreating();
+            }
+            entity.OnSaving(new UpdateChangeContext());
+            entity.IsSaved = true;
+            Add(entity);
+        }
+    }
+
+    internal class StoreQuery<T> : IOrderedQueryable<T>
+    {
+        private readonly StoreQueryProvider _provider;
+
+        internal StoreQuery(StoreQueryProvider provider)
+        {
+            _provider = provider;
+            Expression = Expression.Constant(this);
+        }
+
+        internal StoreQuery(StoreQueryProvider provider, Expression expression)
+        {
+            _provider = provider;
+            Expression = expression;
+        }
+
+        public Type ElementType => typeof(T);
+
+        public Expression Expression { get; }
+
+        public IQueryProvider Provider => _provider;
+
+        internal IQueryable<T> Snapshot()
+        {
+            return _provider.Store.Snapshot<T>();
+        }
+
+        public IEnumerator<T> GetEnumerator()
+        {
+            return new EnumerableQuery<T>(_provider.Prepare(Expression)).AsEnumerable().GetEnumerator();
+        }
+
+        IEnumerator IEnumerable.GetEnumerator()
+        {
+            return GetEnumerator();
+        }
+    }
+
+    /// <summary>
+    /// Runs queries over a snapshot of the store. Like the platform's database, a member path
+    /// through a null reference, or a missing collection, makes a condition false (and a selected
+    /// value its default) instead of throwing.
+    /// </summary>
+    internal class StoreQueryProvider : IQueryProvider
+    {
+        internal StoreQueryProvider(DataStore store)
+        {
+            Store = store;
+        }
+
+        internal DataStore Store { get; }
+
+        /// <summary>
+        /// Runs a prepared expression in memory.
+        /// </summary>
+        private static IQueryProvider Executor => new EnumerableQuery<object>(Array.Empty<object>());
+
+        public IQueryable CreateQuery(Expression expression)
+        {
+            var elementType = expression.Type.GetInterfaces().Concat(new[] { expression.Type })
+                .First(i => i.IsGenericType && i.GetGenericTypeDefinition() == typeof(IQueryable<>))
+                .GetGenericArguments()[0];
+            return (IQueryable)Activator.CreateInstance(typeof(StoreQuery<>).MakeGenericType(elementType),
+                System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic, null, new object[] { this, expression }, null);
+        }
+
+        public IQueryable<TElement> CreateQuery<TElement>(Expression expression)
+        {
+            return new StoreQuery<TElement>(this, expression);
+        }
+
+        public object Execute(Expression expression)
+        {
+            return Executor.Execute(Prepare(expression));
+        }
+
+        public TResult Execute<TResult>(Expression expression)
+        {
+            return Executor.Execute<TResult>(Prepare(expression));
+        }
+
+        internal Expression Prepare(Expression expression)
+        {
+            return new NullSafeRewriter().Visit(expression);
+        }
+
+        private class NullSafeRewriter : ExpressionVisitor
+        {
+            protected override Expression VisitConstant(ConstantExpression node)
+            {
+                if (node.Value != null && node.Value.GetType().IsGenericType && node.Value.GetType().GetGenericTypeDefinition() == typeof(StoreQuery<>))
+                {
+                    var snapshot = node.Value.GetType().GetMethod("Snapshot", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).Invoke(node.Value, null);
+                    return Expression.Constant(snapshot);
+                }
+                return node;
+            }
+
+            protected override Expression VisitUnary(UnaryExpression node)
+            {
+                if (node.NodeType == ExpressionType.Quote && node.Operand is LambdaExpression lambda)
+                {
+                    var body = Visit(lambda.Body);
+                    var fallback = Expression.Default(body.Type);
+                    var safe = Expression.TryCatch(body,
+                        Expression.Catch(typeof(NullReferenceException), fallback),
+                        Expression.Catch(typeof(ArgumentNullException), fallback),
+                        Expression.Catch(typeof(InvalidOperationException), fallback));
+                    return Expression.Quote(Expression.Lambda(lambda.Type, safe, lambda.Parameters));
+                }
+                return base.VisitUnary(node);
+            }
+        }
+    }
+}
