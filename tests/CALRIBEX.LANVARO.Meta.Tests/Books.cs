@@ -16,6 +16,7 @@ namespace CALRIBEX.LANVARO.Meta.Tests
         public Books(bool withActivity = true)
         {
             Application = new Application();
+            CALRIBEX.LANVARO.Api.Telegram.Client.TelegramClient.Outbox.Clear();
             Module = Application.Load(new AccountingModule().SetPaymentPageBaseUrl("http://localhost:5000/payment"));
 
             Bank = NewLedger("Bank", asset: true);
