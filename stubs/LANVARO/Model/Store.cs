@@ -98,9 +98,29 @@ namespace CALRIBEX.LANVARO.Model
                 entity.ID = ++_lastId;
                 entity.OnCreating();
             }
+            FillCollections(entity);
             entity.OnSaving(new UpdateChangeContext());
             entity.IsSaved = true;
             Add(entity);
+        }
+
+        /// <summary>
+        /// As the platform's database gives a stored entity empty collections rather than none, a
+        /// persisted collection left null is set to an empty one.
+        /// </summary>
+        private static void FillCollections(Entity entity)
+        {
+            foreach (var property in entity.GetType().GetProperties())
+            {
+                var type = property.PropertyType;
+                if (!type.IsGenericType || !property.CanWrite || property.GetValue(entity) != null || !property.IsDefined(typeof(Attribute.PersistedStateAttribute), true))
+                    continue;
+                var definition = type.GetGenericTypeDefinition();
+                if (definition == typeof(ISet<>))
+                    property.SetValue(entity, Activator.CreateInstance(typeof(HashSet<>).MakeGenericType(type.GetGenericArguments())));
+                else if (definition == typeof(IList<>) || definition == typeof(ICollection<>))
+                    property.SetValue(entity, Activator.CreateInstance(typeof(List<>).MakeGenericType(type.GetGenericArguments())));
+            }
         }
     }
 
