@@ -47,7 +47,7 @@ namespace CALRIBEX.LANVARO.Model
         /// </summary>
         public IList<object> Run()
         {
-            var query = (IQueryable)typeof(EntityStore).GetMethod(nameof(EntityStore.Query)).MakeGenericMethod(Type).Invoke(null, null);
+            var query = EntityStore.Query(Type);
             return query.Where(Filter).Cast<object>().ToList();
         }
     }

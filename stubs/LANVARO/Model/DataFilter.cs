@@ -51,8 +51,8 @@ namespace CALRIBEX.LANVARO.Model.DataFilter
 
         private static IList For(Entity entity, Type choiceType, FilterAttribute filter)
         {
-            var elementType = choiceType.IsGenericType && choiceType != typeof(string) ? choiceType.GetGenericArguments()[0] : choiceType;
-            var query = (IQueryable)typeof(EntityStore).GetMethod(nameof(EntityStore.Query)).MakeGenericMethod(elementType).Invoke(null, null);
+            var elementType = choiceType.IsGenericType ? choiceType.GetGenericArguments()[0] : choiceType;
+            var query = EntityStore.Query(elementType);
             if (filter != null)
             {
                 query = ((IEntityDataFilter)Activator.CreateInstance(filter.Filter)).Apply(new ContentPointer(entity), query);

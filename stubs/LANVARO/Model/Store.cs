@@ -18,6 +18,14 @@ namespace CALRIBEX.LANVARO.Model
             return Application.Current.Store.Query<T>();
         }
 
+        /// <summary>
+        /// The query of a type known only at run time.
+        /// </summary>
+        internal static IQueryable Query(Type type)
+        {
+            return (IQueryable)typeof(EntityStore).GetMethod(nameof(Query), Type.EmptyTypes).MakeGenericMethod(type).Invoke(null, null);
+        }
+
         public static T Load<T>(long id) where T : IEntity
         {
             return Query<T>().SingleOrDefault(i => i.ID == id);

@@ -2,7 +2,6 @@
 // PdfPig's document builder, with its standard fonts.
 using System;
 using System.Collections.Generic;
-using System.Globalization;
 using System.IO;
 using CALRIBEX.LANVARO.Processing.Document.Controls;
 
