@@ -21,6 +21,7 @@ namespace CALRIBEX.LANVARO.Meta.Tests
             application.Load(new AccountingModule());
             var mapping = application.Mapping;
 
+            Assert.Equal(new System.Version(3, 3, 237, 0), typeof(AccountingModule).Assembly.GetName().Version);
             Assert.Equal(14, mapping.Security.Claims.Count());
             Assert.Contains(mapping.Security.Claims, i => i is LedgerBalanceNotZeroClaim);
             Assert.Contains(mapping.Security.Claims, i => i is ProcessingExpenseClaim);
