@@ -132,7 +132,15 @@ namespace CALRIBEX.LANVARO.Model
         }
     }
 
-    internal class StoreQuery<T> : IOrderedQueryable<T>
+    /// <summary>
+    /// The start of a query: the store's items of one type.
+    /// </summary>
+    internal interface IStoreRoot
+    {
+        IQueryable Snapshot();
+    }
+
+    internal class StoreQuery<T> : IOrderedQueryable<T>, IStoreRoot
     {
         private readonly StoreQueryProvider _provider;
 
@@ -154,7 +162,7 @@ namespace CALRIBEX.LANVARO.Model
 
         public IQueryProvider Provider => _provider;
 
-        internal IQueryable<T> Snapshot()
+        public IQueryable Snapshot()
         {
             return _provider.Store.Snapshot<T>();
         }
@@ -222,12 +230,7 @@ namespace CALRIBEX.LANVARO.Model
         {
             protected override Expression VisitConstant(ConstantExpression node)
             {
-                if (node.Value != null && node.Value.GetType().IsGenericType && node.Value.GetType().GetGenericTypeDefinition() == typeof(StoreQuery<>))
-                {
-                    var snapshot = node.Value.GetType().GetMethod("Snapshot", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).Invoke(node.Value, null);
-                    return Expression.Constant(snapshot);
-                }
-                return node;
+                return node.Value is IStoreRoot root ? Expression.Constant(root.Snapshot()) : node;
             }
 
             protected override Expression VisitUnary(UnaryExpression node)
