@@ -70,7 +70,7 @@ namespace CALRIBEX.LANVARO.Processing.Document
                     break;
                 case TextBlock text:
                     _y -= Millimeters(text.Style.Margin.Top);
-                    DrawLine(text, text.Style, Left, Right);
+                    DrawText(text);
                     _y -= Millimeters(text.Style.Margin.Bottom);
                     break;
                 default:
@@ -150,6 +150,25 @@ namespace CALRIBEX.LANVARO.Processing.Document
                 DrawLine(row.Cells[i], Merge(row.Cells[i].Style, style), left + 2, right - 2);
             }
             _y = top - height;
+        }
+
+        /// <summary>
+        /// A text block in the flow; its background colour, where set, is painted behind its line and padding.
+        /// </summary>
+        private void DrawText(TextBlock text)
+        {
+            var padding = Millimeters(text.Style.Padding.Top);
+            var height = FontSize(text.Style) * LineSpacing + 2 * padding;
+            Break(height);
+            if (text.Style.BackgroundColor != null)
+            {
+                SetColor(text.Style.BackgroundColor);
+                _page.DrawRectangle(new PdfPoint(Left, _y - height), Right - Left, height, 0, true);
+                _page.ResetColor();
+            }
+            _y -= padding;
+            DrawLine(text, text.Style, Left + Millimeters(text.Style.Padding.Left), Right - Millimeters(text.Style.Padding.Right));
+            _y -= padding;
         }
 
         private void DrawLine(TextBlock block, Style style, double left, double right)
