@@ -130,12 +130,7 @@ namespace CALRIBEX.LANVARO.Processing.Document
             var padding = Millimeters(style.Padding.Top);
             var height = size * LineSpacing + 2 * padding;
             Break(height);
-            if (style.BackgroundColor != null)
-            {
-                SetColor(style.BackgroundColor);
-                _page.DrawRectangle(new PdfPoint(Left, _y - height), Right - Left, height, 0, true);
-                _page.ResetColor();
-            }
+            PaintBackground(style.BackgroundColor, height);
             if (style.Border.Top.Width > 0)
                 _page.DrawLine(new PdfPoint(Left, _y), new PdfPoint(Right, _y), style.Border.Top.Width);
 
@@ -160,15 +155,22 @@ namespace CALRIBEX.LANVARO.Processing.Document
             var padding = Millimeters(text.Style.Padding.Top);
             var height = FontSize(text.Style) * LineSpacing + 2 * padding;
             Break(height);
-            if (text.Style.BackgroundColor != null)
-            {
-                SetColor(text.Style.BackgroundColor);
-                _page.DrawRectangle(new PdfPoint(Left, _y - height), Right - Left, height, 0, true);
-                _page.ResetColor();
-            }
+            PaintBackground(text.Style.BackgroundColor, height);
             _y -= padding;
             DrawLine(text, text.Style, Left + Millimeters(text.Style.Padding.Left), Right - Millimeters(text.Style.Padding.Right));
             _y -= padding;
+        }
+
+        /// <summary>
+        /// Fills the width between the margins from the current line down by the given height, where a colour is set.
+        /// </summary>
+        private void PaintBackground(string color, double height)
+        {
+            if (color == null)
+                return;
+            SetColor(color);
+            _page.DrawRectangle(new PdfPoint(Left, _y - height), Right - Left, height, 0, true);
+            _page.ResetColor();
         }
 
         private void DrawLine(TextBlock block, Style style, double left, double right)
