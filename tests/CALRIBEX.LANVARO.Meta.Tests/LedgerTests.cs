@@ -22,14 +22,13 @@ namespace CALRIBEX.LANVARO.Meta.Tests
         }
 
         [Fact]
-        public void TransferFeeWithoutDefaultActivityFailsAfterTheTransfer()
+        public void TransferFeeWithoutDefaultActivityBooksNothing()
         {
             var books = new Books(withActivity: false);
 
             Assert.Throws<ModelException>(() => Ledger.Transfer(books.Bank, books.Cash, 100, 5, "To the till"));
 
-            Assert.Equal(100, books.Cash.Balance);
-            Assert.Equal(0, books.Fees.Balance);
+            Assert.Empty(PocoStore.Query<LedgerMutation>());
         }
 
         [Fact]
@@ -93,11 +92,12 @@ namespace CALRIBEX.LANVARO.Meta.Tests
             Assert.Equal((50m, 20m, 70m), (books.Cash.Credit, books.Cash.Debit, books.Cash.Balance));
             Assert.Equal(130, books.Payable.GetBalanceOnDay(DateTime.UtcNow));
             Assert.Equal(70, books.Cash.GetBalanceOnDay(DateTime.UtcNow));
-            // Only a liability ledger counts credits up on a day; a revenue ledger does not.
             Assert.Equal(-30, books.Sales.Balance);
-            Assert.Equal(30, books.Sales.GetBalanceOnDay(DateTime.UtcNow));
-            // With no bookings up to the day the balance is 0, not the start balance.
-            Assert.Equal(0, books.Cash.GetBalanceOnDay(DateTime.UtcNow.AddDays(-1)));
+            Assert.Equal(-30, books.Sales.GetBalanceOnDay(DateTime.UtcNow));
+            Assert.Equal(100, books.Cash.GetBalanceOnDay(DateTime.UtcNow.AddDays(-1)));
+            var untyped = new Ledger { Name = "Untyped" };
+            Ledger.Book(null, books.Sales, untyped, 10, null);
+            Assert.Equal((10m, 10m), (untyped.Balance, untyped.GetBalanceOnDay(DateTime.UtcNow)));
         }
 
         [Fact]
@@ -159,8 +159,11 @@ namespace CALRIBEX.LANVARO.Meta.Tests
                 "Journal,Date,OffsetAccount,In,Out,Balance,Description",
                 ",,,,,10,Start balance",
                 ",1-3-2024,Sales,100,0,110,Opening",
-                ",5-3-2024,Sales,0,30,80,Refund"
+                ",5-3-2024,Sales,0,30,80,Refund",
+                ",31-3-2024,Sales,5,0,85,On the end day"
             }, Encoding.UTF8.GetString(file.Content).Trim().Split("\r\n"));
+            books.Payable.FileLiabilityCorrection(true, new DateTime(2024, 3, 2), books.Costs, 40, "Owed");
+            Assert.EndsWith(",2-3-2024,Costs,0,40,40,Owed", Encoding.UTF8.GetString(books.Payable.ExportItem(new DateTime(2024, 3, 1), new DateTime(2024, 3, 31)).Content).Trim());
             Assert.Null(books.Cash.ExportItem(new DateTime(2024, 4, 1), new DateTime(2024, 5, 1)));
         }
 

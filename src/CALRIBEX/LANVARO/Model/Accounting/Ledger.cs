@@ -207,10 +207,9 @@ namespace CALRIBEX.LANVARO.Model.Accounting
         [ModelMethod]
         public virtual FileContent ExportItem(DateTime start, DateTime end)
         {
-            // Lower bound compares the date part, but the upper bound compares the full timestamp
-            // against end at midnight, so bookings on the end day itself are left out. For start
-            // 1-3 and end 31-3, bookings up to 30-3 23:59 are exported.
-            var mutations = Mutations.Where(i => i.FiledDate.Date >= start.Date && i.FiledDate < end.Date).OrderBy(i => i.FiledDate);
+            // Both bounds compare the date part, so bookings on the end day itself are included.
+            // For start 1-3 and end 31-3, bookings up to 31-3 23:59 are exported.
+            var mutations = Mutations.Where(i => i.FiledDate.Date >= start.Date && i.FiledDate.Date <= end.Date).OrderBy(i => i.FiledDate);
 
             if (mutations.Count() > 0)
             {
@@ -252,10 +251,9 @@ namespace CALRIBEX.LANVARO.Model.Accounting
                         h.Add("Journal", string.Empty);
                     }
 
-                    // The running balance always adds debit and subtracts credit, whatever the
-                    // ledger type, so for liability, revenue or equity ledgers it moves opposite
-                    // to Balance.
-                    runningBalance = runningBalance+(item.Debit - item.Credit);
+                    // The running balance moves as Balance does: liability, revenue and equity
+                    // ledgers grow with credits, the others with debits.
+                    runningBalance = runningBalance+(Type != null && (Type.IsLiability || Type.IsRevenue || Type.IsEquity) ? item.Credit - item.Debit : item.Debit - item.Credit);
                     // Dates use a day-month-year pattern without leading zeros, for example
                     // 5-3-2024.
                     h.Add("Date", string.Format("{0:d-M-yyyy}", item.FiledDate));
@@ -295,21 +293,26 @@ namespace CALRIBEX.LANVARO.Model.Accounting
         [ModelMethod(GroupName = "Mutate")]
         public static void Transfer([RequiredAttribute, FilterAttribute(typeof(AssetLedger))] Ledger source, [RequiredAttribute, FilterAttribute(typeof(AssetLedger))] Ledger destination, [PropertyContext("currency")] decimal amount, [PropertyContext("currency")] decimal transferCosts, [PropertyContext("multiline")] [Required] string remarks)
         {
+            // With a fee, the default activity is checked before any booking, so nothing is
+            // written when it is missing.
+            GeneralActivity act = null;
+            if (transferCosts > 0)
+            {
+                act = GeneralActivity.GetDefault();
+                if (act == null)
+                {
+                    throw new ModelException("There is no default activity set, please set a default activity where the transfer fee needs to get booked on.");
+                }
+            }
+
             // The amount is credited to source and debited to destination. A transfer of zero or
             // less books nothing, because Book skips it.
             Ledger.Book(null, source, destination, amount, remarks);
 
             if (transferCosts > 0)
             {
-                var act = GeneralActivity.GetDefault();
-                if (act == null)
-                {
-                    throw new ModelException("There is no default activity set, please set a default activity where the transfer fee needs to get booked on.");
-                }
-
                 // The fee is a separate booking from the source to the payment fees ledger of the
-                // default activity's unit. It runs after the main transfer, so a missing default
-                // activity throws with the transfer already saved.
+                // default activity's unit, after the main transfer.
                 Ledger.Book(null, source, act.OrganisationalUnit.PaymentFeesLedger, transferCosts, "Transfer fee");
             }
         }
@@ -384,10 +387,14 @@ namespace CALRIBEX.LANVARO.Model.Accounting
         [ModelMethod(GroupName = "Mutate")]
         public virtual void AddInterest(bool customDate, [RequiredAttribute, ConditionalAvailability("customDate", true)] DateTime fileDate, [PropertyContext("currency"), Required] decimal amount)
         {
+            if (Bank == null || Bank.InterestLedger == null)
+            {
+                throw new ModelException("This ledger has no interest ledger set. Unable to add interest.");
+            }
+
             if (customDate)
             {
                 // Interest is credited to the bank's interest ledger and debited to this ledger.
-                // Bank must be set, or this throws.
                 Ledger.Book(null, Bank.InterestLedger, this, fileDate, amount, "Interest");
             }
             else
@@ -501,9 +508,8 @@ namespace CALRIBEX.LANVARO.Model.Accounting
 
             if (items.Count() > 0)
             {
-                // Only IsLiability flips the sign here, unlike Balance, which also flips for
-                // revenue and equity. Type must not be null.
-                if (this.Type.IsLiability)
+                // The sign follows the ledger type as in Balance.
+                if (this.Type != null && (this.Type.IsLiability || this.Type.IsRevenue || this.Type.IsEquity))
                     return this.StartBalance + items.Sum(i => i.Credit) - items.Sum(i => i.Debit);
                 else
                 {
@@ -512,8 +518,8 @@ namespace CALRIBEX.LANVARO.Model.Accounting
             }
             else
             {
-                // With no bookings up to that day this returns 0, not StartBalance.
-                return 0;
+                // With no bookings up to that day the balance is the start balance.
+                return this.StartBalance;
             }
         }
 
@@ -556,7 +562,7 @@ namespace CALRIBEX.LANVARO.Model.Accounting
 
         public virtual decimal GetDebit(DateTime start, DateTime end)
         {
-            // Both ends are inclusive by date, unlike ExportItem.
+            // Both ends are inclusive by date, as in ExportItem.
             return Mutations.Where(i => i.FiledDate.Date >= start.Date && i.FiledDate.Date <= end.Date).Sum(i => i.Debit);
         }
 
