@@ -115,6 +115,30 @@ namespace CALRIBEX.LANVARO.Meta.Tests
         }
 
         [Fact]
+        public void AnActivityWithoutAppliedTaxesWithholdsAndBooksNoTaxes()
+        {
+            var category = TaxedCategory();
+            _books.Activity.AppliedTaxes = null;
+            var expense = NewExpense(category, 110, NewCreditor("Supplier"));
+
+            expense.Approve(_books.Bank, 0);
+
+            Assert.Equal((110m, 0m), (expense.TransferAmount, Balance("VAT")));
+        }
+
+        [Fact]
+        public void APayingLedgerWithoutSettingsWithholdsAndBooksTheTaxes()
+        {
+            var safe = new Ledger { Name = "Safe", Type = new LedgerType { IsAsset = true } };
+            EntityHelper.Save(safe);
+            var expense = NewExpense(TaxedCategory(), 110, NewCreditor("Supplier"));
+
+            expense.Approve(safe, 0);
+
+            Assert.Equal((107.8m, 10m, 2m), (expense.TransferAmount, Balance("VAT"), Balance("Withholding")));
+        }
+
+        [Fact]
         public void ApproveWithWithholdingNeedsACreditorWithTaxInformation()
         {
             var category = TaxedCategory();
@@ -133,17 +157,21 @@ namespace CALRIBEX.LANVARO.Meta.Tests
         public void ProcessBooksToAccountsPayableAndApproveThenPaysIt()
         {
             var expense = NewExpense(_books.NewCategory("Food"), 100);
+            var loan = Books.NewLedger("Loan", liability: true);
+            expense.Liabilities = new HashSet<LiabilityExpense> { new LiabilityExpense { Liability = loan, Amount = 20 } };
 
             expense.Process();
 
             Assert.Equal(JournalStatus.Processing, expense.Status.Status);
-            Assert.Equal((100m, 100m), (_books.Costs.Balance, _books.Payable.Balance));
+            Assert.Equal((100m, 120m, -20m), (_books.Costs.Balance, _books.Payable.Balance, loan.Balance));
 
             expense.Approve(_books.Bank, 5);
 
             Assert.Equal(JournalStatus.Finalized, expense.Status.Status);
-            Assert.Equal((0m, -100m, 0m), (_books.Payable.Balance, _books.Bank.Balance, _books.Fees.Balance));
-            Assert.Equal(new[] { ("Bank", "Accounts payable", 100m), ("Accounts payable", "Bank", 100m) }, expense.Mutations.Select(i => (i.From.Name, i.To.Name, i.Amount)));
+            Assert.Equal((0m, -120m, 0m), (_books.Payable.Balance, _books.Bank.Balance, _books.Fees.Balance));
+            Assert.Equal(new[] { ("Bank", "Accounts payable", 120m), ("Accounts payable", "Bank", 120m) }, expense.Mutations.Select(i => (i.From.Name, i.To.Name, i.Amount)));
+            Assert.Throws<ModelException>(() => expense.Approve(_books.Bank, 5));
+            Assert.Equal(-120m, _books.Bank.Balance);
         }
 
         [Fact]

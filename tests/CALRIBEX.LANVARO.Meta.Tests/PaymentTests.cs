@@ -44,10 +44,10 @@ namespace CALRIBEX.LANVARO.Meta.Tests
             Assert.Equal((110m, 110m, 10m), (_books.Sales.Balance, _books.Receivables.Balance, _incomeTax.Balance));
 
             payment.Approve(_books.Bank);
-            payment.Approve(_books.Bank);
+            Assert.Throws<ModelException>(() => payment.Approve(_books.Bank));
 
             Assert.Equal(JournalStatus.Finalized, payment.Status.Status);
-            Assert.Equal((0m, 220m), (_books.Receivables.Balance, _books.Bank.Balance));
+            Assert.Equal((0m, 110m, 110m), (_books.Receivables.Balance, _books.Bank.Balance, _books.Sales.Balance));
             Assert.Single(((Sale)payment.For).CompletedPayments);
         }
 
@@ -63,6 +63,10 @@ namespace CALRIBEX.LANVARO.Meta.Tests
             Assert.Equal(new[] { ("Sales", "Bank", 110m), ("Costs", "Income tax", 10m) }, payment.Mutations.Select(i => (i.From.Name, i.To.Name, i.Amount)));
             Assert.Equal($"{110:C0} on Rooms", payment.ToString());
             Assert.Equal("finalized", payment.GetStatus().Text);
+            var till = new Ledger { Name = "Till", Type = new LedgerType { IsAsset = true } };
+            EntityHelper.Save(till);
+            NewPayment(collects: false).Approve(till);
+            Assert.Equal(20m, _incomeTax.Balance);
         }
 
         [Fact]

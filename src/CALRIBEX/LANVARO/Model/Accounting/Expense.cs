@@ -376,10 +376,10 @@ namespace CALRIBEX.LANVARO.Model.Accounting
 
             foreach(ExpenseJournalItem expense in Expenses)
             {
-                // Unlike CalculateTransferAmount, this overwrites every item's transfer amount and
-                // needs the fund's settings to be present before it withholds. This throws when
-                // Expenses is null.
-                if (!NoWithholdingTax && paidWith.Settings != null && !paidWith.Settings.IsHidden)
+                // Unlike CalculateTransferAmount, this overwrites every item's transfer amount. As
+                // there, a fund without settings counts as not hidden. This throws when Expenses
+                // is null.
+                if (!NoWithholdingTax && (paidWith.Settings == null || !paidWith.Settings.IsHidden))
                     expense.TransferAmount = expense.Amount - expense.CalculateWithholdAmount(Activity, Creditor);
                 else
                     expense.TransferAmount = expense.Amount;
@@ -391,7 +391,7 @@ namespace CALRIBEX.LANVARO.Model.Accounting
                     Ledger.Book(this, paidWith, ledger, GetBookDate(), expense.TransferAmount, Description);
 
                 // Apply tax rules
-                if (expense.Category.Settings != null && !paidWith.Settings.IsHidden && expense.Category.Settings.ExpenseTaxRule != null)
+                if (expense.Category.Settings != null && (paidWith.Settings == null || !paidWith.Settings.IsHidden) && expense.Category.Settings.ExpenseTaxRule != null)
                     expense.Category.Settings.ExpenseTaxRule.Apply((IActivity)Activity, Creditor, this, expense.TaxBase, Description);
 
                 // Apply other costs
@@ -441,14 +441,19 @@ namespace CALRIBEX.LANVARO.Model.Accounting
             [Required, CALRIBEX.LANVARO.Model.Attribute.Filter(typeof(CALRIBEX.LANVARO.Meta.Security.Filter.Accounting.ApprovingExpenseLedgers))] Ledger paidWith, 
             [PropertyContext("currency")] decimal transferFee)
         {
+            // A finalized expense has been booked already; approving it again would book it twice.
+            if (Status != null && Status.Status == JournalStatus.Finalized)
+                throw new ModelException("This expense has already been approved.");
+
             ValidateApprove();
 
             // A processed expense has already been booked to accounts payable in PaidWith, so
-            // approving it only moves the gross Amount from the chosen fund to that account. No
-            // taxes or fee are booked a second time, and transferFee is ignored.
+            // approving it only moves the TransferAmount booked there (net of withholding, with
+            // the liabilities) from the chosen fund to that account. No taxes or fee are booked a
+            // second time, and transferFee is ignored.
             if (Status != null && Status.Status == JournalStatus.Processing)
             {
-                Ledger.Book(this, paidWith, PaidWith, GetBookDate(), Amount, Description);
+                Ledger.Book(this, paidWith, PaidWith, GetBookDate(), TransferAmount, Description);
             }
             else
             {

@@ -222,6 +222,11 @@ namespace CALRIBEX.LANVARO.Model.Accounting
         [ModelMethod(GroupName = "Approval")]
         public virtual void Approve([Filter(typeof(CALRIBEX.LANVARO.Meta.Security.Filter.Accounting.ApprovingPaymentLedgers)), Required] Ledger receivedBy)
         {
+            // A finalized payment has been booked already; approving it again would book it twice.
+            if (this.Status != null && this.Status.Status == JournalStatus.Finalized)
+            {
+                throw new ModelException("This payment has already been approved.");
+            }
             // When Processing, the earlier booking went to ReceivedBy (AccountsReceivable), so
             // only the total is moved on to the chosen ledger. Taxes were already applied at that
             // point.
@@ -239,14 +244,15 @@ namespace CALRIBEX.LANVARO.Model.Accounting
 
         /// <summary>
         /// Books each item separately and applies the category's income tax rule to the gross
-        /// amount. Tax is skipped when the receiving ledger's settings are hidden.
+        /// amount. Tax is skipped when the receiving ledger's settings are hidden; a ledger
+        /// without settings counts as not hidden.
         /// </summary>
         private void ApproveInternal(Ledger ledger, Ledger receivedBy)
         {
             foreach (var item in this.Payments)
             {
                 Ledger.Book(this, ledger, receivedBy, this.GetBookDate(), item.ReceivedAmount, this.Description);
-                if (item.Category.Settings != null && !receivedBy.Settings.IsHidden && item.Category.Settings.IncomeTaxRule != null)
+                if (item.Category.Settings != null && (receivedBy.Settings == null || !receivedBy.Settings.IsHidden) && item.Category.Settings.IncomeTaxRule != null)
                 {
                     item.Category.Settings.IncomeTaxRule.Apply(this, item.GrossAmount, this.Description);
                 }
