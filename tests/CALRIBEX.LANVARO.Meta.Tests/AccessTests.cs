@@ -58,6 +58,8 @@ namespace CALRIBEX.LANVARO.Meta.Tests
             Assert.False(finalized.CanCall("Approve") || finalized.CanCall("Decline") || finalized.CanUpdate("Creditor") || finalized.CanUpdate("Status.ReceivedDate") || finalized.CanDelete());
             Assert.True(finalized.CanUpdate("Description"));
 
+            Assert.True(Accountant(new Expense()).CanCall("Approve"));
+
             var uploaded = NewExpense(JournalStatus.Open);
             uploaded.Declarer = new Person { Name = "Ann" };
             Assert.False(Accountant(uploaded).CanUpdate("Invoice"));
@@ -72,6 +74,7 @@ namespace CALRIBEX.LANVARO.Meta.Tests
 
             var filed = Accountant(NewPayment(JournalStatus.Open, withItem: false));
             Assert.False(filed.CanRead("GrossAmount") || filed.CanCall("Approve"));
+            Assert.True(Accountant(new Payment()).CanCall("Approve"));
 
             Assert.False(Accountant(NewPayment(JournalStatus.Processing)).CanCall("Decline"));
 
@@ -137,6 +140,8 @@ namespace CALRIBEX.LANVARO.Meta.Tests
             Assert.Equal(new[] { _books.Bank, _books.Cash, _books.Receivables }, Choices.For(payment, typeof(Payment), "Approve", "receivedBy").Cast<Ledger>());
             payment.Status.IsInternalProcessing = true;
             Assert.Equal(new[] { _books.Sales, _books.Interest }, Choices.For(payment, typeof(Payment), "Approve", "receivedBy").Cast<Ledger>());
+            payment.Activity = null;
+            Assert.Equal(EntityStore.Query<JournalCategory>(), Choices.For(payment, typeof(PaymentJournalItem), "Category").Cast<JournalCategory>());
 
             Assert.Equal(new[] { _books.Payable }, Choices.For(null, typeof(LiabilityExpense), "Liability").Cast<Ledger>());
             Assert.Equal(new[] { _books.Sales, _books.Interest }, Choices.For(null, typeof(Ledger), "AddLiquidity", "source").Cast<Ledger>());

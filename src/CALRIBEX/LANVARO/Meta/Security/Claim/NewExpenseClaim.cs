@@ -8,10 +8,10 @@ namespace CALRIBEX.LANVARO.Meta.Security.Claim
     {
         /// <summary>
         /// Applies only to an open expense that has no linked expenses and no linked liabilities; a
-        /// null collection counts as empty.
+        /// null collection counts as empty, and a null status never matches.
         /// </summary>
         protected override bool CanApply(Expense entity)
-        => entity.Status.Status == JournalStatus.Open && (entity.Expenses == null || entity.Expenses.Count == 0) && (entity.Liabilities == null || entity.Liabilities.Count == 0);
+        => entity.Status != null && entity.Status.Status == JournalStatus.Open && (entity.Expenses == null || entity.Expenses.Count == 0) && (entity.Liabilities == null || entity.Liabilities.Count == 0);
 
         protected override void Set(CodedAccessPolicyBuilder<Expense> policy)
         {

@@ -8,10 +8,10 @@ namespace CALRIBEX.LANVARO.Meta.Security.Claim
     {
         /// <summary>
         /// Applies only to an open payment with no linked payments; a null collection counts as
-        /// empty.
+        /// empty, and a null status never matches.
         /// </summary>
         protected override bool CanApply(Payment entity)
-        => entity.Status.Status == JournalStatus.Open && (entity.Payments == null || entity.Payments.Count == 0);
+        => entity.Status != null && entity.Status.Status == JournalStatus.Open && (entity.Payments == null || entity.Payments.Count == 0);
 
         protected override void Set(CodedAccessPolicyBuilder<Payment> policy)
         {

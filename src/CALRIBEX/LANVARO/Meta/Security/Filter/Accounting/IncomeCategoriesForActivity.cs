@@ -13,8 +13,9 @@ namespace CALRIBEX.LANVARO.Meta.Security.Filter.Accounting
         protected override IQueryable<JournalCategory> ApplyInternal(ContentPointer pointer, IQueryable<JournalCategory> baseQuery)
         {
             Payment payment = EntityStore.Load<Payment>(pointer.Identifier);
-            // Unlike the expense filter, there is no check for a missing activity here, so the
-            // payment must have one.
+            // As in the expense filter, without an activity all categories stay offered.
+            if (payment.Activity == null)
+                return baseQuery;
             var allowedCategories = payment.Activity.CategorySet.IncomeCategories.Select(i => i.ID).ToList();
 
             return
