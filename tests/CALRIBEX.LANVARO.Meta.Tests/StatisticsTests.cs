@@ -54,7 +54,7 @@ namespace CALRIBEX.LANVARO.Meta.Tests
             var payment = new Payment
             {
                 Activity = _books.Activity,
-                Status = new JournalStatusSettings { ReceivedDate = Start, CompletedDate = Start },
+                Status = new JournalStatusSettings { ReceivedDate = End, CompletedDate = End },
                 Payments = new HashSet<PaymentJournalItem> { new PaymentJournalItem { Category = rooms, ReceivedAmount = 110, GrossAmount = 110 } }
             };
             EntityHelper.Save(payment);
@@ -69,7 +69,7 @@ namespace CALRIBEX.LANVARO.Meta.Tests
 
             var shop = statistics.GetInstanceStatistics("accountant", _books.Activity, Start, End);
 
-            Assert.Equal(new[] { ("Rooms", new[] { 110d, 0, 0 }) }, DataSets(Find(shop, "Sales")));
+            Assert.Equal(new[] { ("Rooms", new[] { 0d, 0, 110 }) }, DataSets(Find(shop, "Sales")));
             Assert.Equal(new[] { ("Food", new[] { 0d, 40, 0 }) }, DataSets(Find(shop, "Expenses")));
             Assert.Equal(new[] { ("Income tax", new[] { 10d }) }, DataSets(Find(shop, "Taxes")));
             var profit = Find(shop, "Total profit breakdown");

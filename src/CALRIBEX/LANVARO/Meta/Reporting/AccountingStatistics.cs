@@ -177,9 +177,9 @@ namespace CALRIBEX.LANVARO.Meta.Reporting
             // Only ledgers flagged for the tax report are counted.
             foreach (var ledger in EntityStore.Query<Ledger>().Where(i=>i.ExportSettings.IncludeInTaxReport))
             {
-                // The end date is exclusive here, unlike the payment and expense overviews, so
-                // mutations filed on the end day are not in the taxes that profit subtracts.
-                var mutations = PocoStore.Query<LedgerMutation>().Where(i=>i.FiledDate.Date >= start && i.FiledDate.Date < end && i.Ledger == ledger && i.Origin.Activity == activity).ToList();
+                // The end date is inclusive, as in the payment and expense overviews, so mutations
+                // filed on the end day are in the taxes that profit subtracts.
+                var mutations = PocoStore.Query<LedgerMutation>().Where(i=>i.FiledDate.Date >= start && i.FiledDate.Date <= end.Date && i.Ledger == ledger && i.Origin.Activity == activity).ToList();
                 var payments = mutations.Where(i => i.Origin is Payment);
                 var expenses = mutations.Where(i => i.Origin is Expense);
 

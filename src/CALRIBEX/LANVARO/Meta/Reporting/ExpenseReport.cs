@@ -32,9 +32,8 @@ namespace CALRIBEX.LANVARO.Meta.Reporting
                 // Labels use the period key as day and month name, e.g. "3 March", with no year.
                 report.AddLabel(period.Key.ToString("d MMMM"));
 
-                // Values are only added for categories present in a period. A category missing
-                // from some period gets fewer values than there are labels, so its points can
-                // shift against the labels.
+                // Every period holds each category of the range, at zero where it had no
+                // expenses, so each data set gets one value per label.
                 foreach (var categoryResult in period.Value)
                 {
                     categoryDataSets[categoryResult.Key].AddValue((double)categoryResult.Value);

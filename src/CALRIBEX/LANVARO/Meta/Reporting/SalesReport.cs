@@ -33,8 +33,8 @@ namespace CALRIBEX.LANVARO.Meta.Reporting
             {
                 report.AddLabel(period.Key.ToString("d MMMM"));
 
-                // Only categories present in this period get a value, so a category with no income
-                // in some period has fewer values than there are labels.
+                // Every period holds each category of the range, at zero where it had no income,
+                // so each data set gets one value per label.
                 foreach (var categoryResult in period.Value)
                 {
                     categoryDataSets[categoryResult.Key].AddValue((double)categoryResult.Value);
