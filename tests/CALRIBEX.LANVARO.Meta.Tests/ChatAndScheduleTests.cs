@@ -46,6 +46,10 @@ namespace CALRIBEX.LANVARO.Meta.Tests
             Assert.Same(_books.Activity, expense.Activity);
             Assert.Equal(("rent.pdf", "Rent"), (expense.Invoice.Filename, Encoding.UTF8.GetString(expense.Invoice.Read())));
             Assert.NotNull(payment.LastScheduledDate);
+
+            _books.Application.LocalDateTime = new DateTime(2024, 6, 15, 3, 0, 0);
+            _books.Application.RunDailyProcesses();
+            Assert.Equal(2, EntityStore.Query<Expense>().Count());
         }
 
         [Fact]

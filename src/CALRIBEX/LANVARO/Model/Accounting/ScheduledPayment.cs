@@ -65,9 +65,9 @@ namespace CALRIBEX.LANVARO.Model.Accounting
             if (today.Day != DayOfMonth)
                 return;
 
-            // Stops a second expense on the same day: LastScheduledDate is stored in UTC and
-            // compared with today's UTC date.
-            if (LastScheduledDate.HasValue && LastScheduledDate.Value.Date == DateTime.UtcNow.Date)
+            // Stops a second expense on the same day: LastScheduledDate is stored in the
+            // application's local time and compared with today's local date.
+            if (LastScheduledDate.HasValue && LastScheduledDate.Value.Date == today.Date)
                 return;
 
             Schedule(activity);
@@ -105,7 +105,7 @@ namespace CALRIBEX.LANVARO.Model.Accounting
 
             // Set before the expense is saved; it persists only when the owning activity is saved,
             // as EnsurePaymentsScheduled does.
-            LastScheduledDate = DateTime.UtcNow;
+            LastScheduledDate = CALRIBEX.LANVARO.Application.Current.LocalDateTime;
             EntityHelper.Save(newExpense);
         }
     }
