@@ -115,8 +115,8 @@ public class Expense : Journal
                 foreach (var element in findMutation)
                 {
                     var info = new TransationInformation();
-                    // Both branches report the offset account as the destination. Only the amount
-                    // column differs, Debit when the offset is a liability and Credit otherwise.
+                    // Both branches report the liability as the destination: the offset account
+                    // with its Debit when it is the liability, else the ledger with its Credit.
                     if (element.OffsetAccount.Type.IsLiability)
                     {
                         info.To     = element.OffsetAccount;
@@ -124,7 +124,7 @@ public class Expense : Journal
                     }
                     else
                     {
-                        info.To     = element.OffsetAccount;
+                        info.To     = element.Ledger;
                         info.Amount = element.Credit;
                     }
 

@@ -45,17 +45,17 @@ namespace BrasaVia.VillaManager.Model.Accounting
             [PropertyContext("multiline")]
             string remarks)
 		{
+            // The fee is validated before the main transfer is booked, so a fee on a non-bank
+            // source throws before anything has been written.
+            if (transferCosts > 0 && (source.Bank == null || source.Bank.IsBankAccount == false))
+            {
+                throw new ModelException("A transfer fee has been added, but the sourcce is not a bank account.");
+            }
+
 			Book(null, source, destination, amount, remarks);
 
-            // The main transfer is booked before the fee is validated, so a fee on a non-bank
-            // source throws only after the transfer has already been written.
             if (transferCosts > 0)
             {
-                if (source.Bank == null || source.Bank.IsBankAccount == false)
-                {
-                    throw new ModelException("A transfer fee has been added, but the sourcce is not a bank account.");
-                }
-
                 // The fee moves from the source into the source's transfer fee ledger, not the
                 // destination's.
                 Book(null, source, source.Bank.TransferFeeLedger, transferCosts, "Transfer fee");
@@ -109,13 +109,13 @@ namespace BrasaVia.VillaManager.Model.Accounting
             string remarks)
 		{
             // A negative amount flows from this ledger to the expense ledger and a positive one
-            // the other way; the negative amount is passed on as it is, so Book writes nothing for
-            // it.
+            // the other way; the negative amount is booked as its absolute value, because Book
+            // writes nothing for amounts that are not positive.
             if (customDate)
             {
                 if (amount < 0)
                 {
-                    Book(null, this, source, fileDate, amount, remarks);
+                    Book(null, this, source, fileDate, Math.Abs(amount), remarks);
                 }
                 else
                 {
@@ -126,7 +126,7 @@ namespace BrasaVia.VillaManager.Model.Accounting
             {
                 if (amount < 0)
                 {
-                    Book(null, this, source, amount, remarks);
+                    Book(null, this, source, Math.Abs(amount), remarks);
                 }
                 else
                 {
@@ -264,12 +264,12 @@ namespace BrasaVia.VillaManager.Model.Accounting
 		{
 			var query = this.Mutations.Where(i => i.FiledDate.Date <= day.Date);
 
-			// With no mutations up to the day the result is 0, not the start balance.
+			// With no mutations up to the day the result is the start balance.
 			if (query.Count() > 0)
 			{
-				// Liability ledgers count credit as increase; all other types, including revenue
-				// and equity, count debit as increase here, unlike the Balance property.
-				if (this.Type.IsLiability)
+				// Liability, revenue and equity ledgers count credit as increase, the rest debit,
+				// as in the Balance property.
+				if (this.Type != null && (this.Type.IsLiability || this.Type.IsRevenue || this.Type.IsEquity))
 				{
 					return this.StartBalance + query.Sum(i => i.Credit) - query.Sum(i => i.Debit);
 				}
@@ -278,7 +278,7 @@ namespace BrasaVia.VillaManager.Model.Accounting
 					return this.StartBalance + query.Sum(i => i.Debit) - query.Sum(i => i.Credit);
 				}
 			}
-			return 0;
+			return this.StartBalance;
 		}
 
 		public virtual decimal GetDebitOnDay(DateTime day)

@@ -41,8 +41,7 @@ public class Mutation
     public virtual string Remarks { get; set; }
 
     /// <summary>
-    /// The hash doubles as identity for Equals, so every field listed here decides whether two
-    /// mutations count as the same. OffsetAccount must be set or this throws.
+    /// Built from the same fields that Equals compares. OffsetAccount must be set or this throws.
     /// </summary>
     public override int GetHashCode()
     {
@@ -55,12 +54,11 @@ public class Mutation
     }
 
     /// <summary>
-    /// Equality is hash equality: two different mutations whose strings happen to collide compare
-    /// equal.
+    /// Two mutations are equal when every field of the hash is equal, the date to the tick.
     /// </summary>
     public override bool Equals(object obj)
     {
-        return obj is Mutation && (obj as Mutation).GetHashCode() == GetHashCode();
+        return obj is Mutation other && other.FiledDate == FiledDate && Equals(other.Origin?.ID, Origin?.ID) && other.OffsetAccount.ID == OffsetAccount.ID && other.Debit == Debit && other.Credit == Credit && other.Remarks == Remarks;
     }
 
     public override string ToString()

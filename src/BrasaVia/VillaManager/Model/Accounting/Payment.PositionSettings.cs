@@ -36,8 +36,8 @@ namespace BrasaVia.VillaManager.Model.Accounting
             if (obj == null)
                 return false;
 
-            // Compares hashes of any object type, not only items of this class.
-            return obj.GetHashCode() == GetHashCode();
+            // Compares the fields of the hash, and only with items of this class.
+            return obj is PaymentJournalItem other && Equals(other.Category.ID, Category.ID) && other.ReceivedAmount == ReceivedAmount;
         }
 
         public override string ToString()

@@ -162,7 +162,10 @@ public class Payment : Journal
         Ledger receivedBy)
     {
         // Moves the whole received amount from the ledger recorded at approval to the one given
-        // now; ReceivedBy must already be set by an earlier approval.
+        // now; only a processed payment has ReceivedBy set by that earlier approval.
+        if (Status.Status != JournalStatus.Processing)
+            throw new ModelException("Only a processed payment can be finalized.");
+
         Ledger.Book(
             this,
             ReceivedBy,

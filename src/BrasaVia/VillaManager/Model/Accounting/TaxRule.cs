@@ -39,7 +39,7 @@ namespace BrasaVia.VillaManager.Model.Accounting
         {
             decimal percentage = IncomeTaxes
                 .Where(i => i.PriceIncludedTax)
-                .Sum(i => i.Tax.Rates.Rate);
+                .Sum(i => i.Tax.GetRate());
             decimal factor = (100 + percentage) / 100;
 
             return amount / factor;
@@ -54,7 +54,7 @@ namespace BrasaVia.VillaManager.Model.Accounting
                 foreach(var tax in IncomeTaxes)
                 {
                     // Every income tax, included or not, is charged on the same stripped base.
-                    decimal taxAmount = imputableAmount * (tax.Tax.Rates.Rate / 100);
+                    decimal taxAmount = imputableAmount * (tax.Tax.GetRate() / 100);
 
                     // Booking date comes from the origin's received date, which must be set or
                     // this throws.
@@ -74,7 +74,7 @@ namespace BrasaVia.VillaManager.Model.Accounting
                 foreach(var tax in ValueAddedTaxes)
                 {
                     // VAT uses the raw amount, not the income-tax base.
-                    decimal vatAmount = amount * (tax.Rates.Rate / 100);
+                    decimal vatAmount = amount * (tax.GetRate() / 100);
 
                     Ledger.Book(
                         origin,

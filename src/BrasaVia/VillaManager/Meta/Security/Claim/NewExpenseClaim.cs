@@ -11,8 +11,8 @@ namespace BrasaVia.VillaManager.Meta.Security.Claim
         protected override bool CanApply(Expense entity)
         {
             // Applies only to pending expenses with no booked expense or liability lines; null and
-            // empty lists count alike.
-            return entity.Status.Status == JournalStatus.Pending && ((entity.Expenses == null || entity.Expenses.Count == 0) && (entity.Liabilities == null || entity.Liabilities.Count == 0));
+            // empty lists count alike, and a missing status never matches.
+            return entity.Status != null && entity.Status.Status == JournalStatus.Pending && ((entity.Expenses == null || entity.Expenses.Count == 0) && (entity.Liabilities == null || entity.Liabilities.Count == 0));
         }
 
         protected override void Set(CodedAccessPolicyBuilder<Expense> policy)
