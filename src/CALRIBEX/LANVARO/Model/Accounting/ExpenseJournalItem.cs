@@ -53,7 +53,7 @@ namespace CALRIBEX.LANVARO.Model.Accounting
                 var tally = 0m;
                 if (Category.Settings.ExpenseTaxRule != null)
                 {
-                    var taxes = (activity.GetAppliedTaxes() ?? Enumerable.Empty<TaxRate>()).ToList();
+                    var taxes = activity.GetAppliedTaxes().ToList();
                     foreach (var tax in Category.Settings.ExpenseTaxRule.WithholdingTaxes.Where( i => taxes.Contains( i ) ))
                     {
                         if (tax.CanApply(creditor))

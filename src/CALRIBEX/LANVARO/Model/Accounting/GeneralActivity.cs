@@ -113,11 +113,11 @@ namespace CALRIBEX.LANVARO.Model.Accounting
         }
 
         /// <summary>
-        /// May return null when no taxes are set.
+        /// Empty when no taxes are set.
         /// </summary>
         public virtual IEnumerable<TaxRate> GetAppliedTaxes()
         {
-            return this.AppliedTaxes;
+            return this.AppliedTaxes ?? Enumerable.Empty<TaxRate>();
         }
     }
 

@@ -44,7 +44,7 @@ namespace CALRIBEX.LANVARO.Model.Accounting
         /// </summary>
         private Decimal GetTaxBase(IActivity activity, decimal amount)
         {
-            var appliedTaxes = (activity.GetAppliedTaxes() ?? Enumerable.Empty<TaxRate>()).ToList();
+            var appliedTaxes = activity.GetAppliedTaxes().ToList();
 
             var incomeTaxesPercentage = this.IncomeTaxes.Where(i => appliedTaxes.Contains(i.Tax) && i.PriceIncludedTax).Sum(i => i.Tax.Rates.Rate);
             // A decimal literal is not needed here, because the rate sum is already decimal.
@@ -53,7 +53,7 @@ namespace CALRIBEX.LANVARO.Model.Accounting
 
         public virtual void Apply(IActivity activity, ICreditor creditor, Journal origin, Decimal amount, String description)
         {
-            var appliedTaxes = (activity.GetAppliedTaxes() ?? Enumerable.Empty<TaxRate>()).ToList();
+            var appliedTaxes = activity.GetAppliedTaxes().ToList();
 
             if (this.IncomeTaxes != null)
             {
