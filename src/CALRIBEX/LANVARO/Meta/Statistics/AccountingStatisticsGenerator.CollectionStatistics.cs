@@ -13,10 +13,7 @@ namespace CALRIBEX.LANVARO.Meta.Statistics
     {
         public List<ContentAggregatorStatistic> GetStatistics()
         {
-            List<ContentAggregatorStatistic> result = new List<ContentAggregatorStatistic>();
-
-            // return result
-            return result;
+            return new List<ContentAggregatorStatistic>();
         }
     }
 }
