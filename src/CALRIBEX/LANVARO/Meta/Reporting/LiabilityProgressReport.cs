@@ -14,9 +14,7 @@ namespace CALRIBEX.LANVARO.Meta.Reporting
             Report report = new Report();
             report.ValueFormatString = "{0:C0}";
 
-            // Only liability ledgers are selected here, even though the variables are named for
-            // assets.
-            var assets = EntityStore.Query<Ledger>().Where(i => i.Type.IsLiability).OrderBy(i => i.Name);
+            var liabilities = EntityStore.Query<Ledger>().Where(i => i.Type.IsLiability).OrderBy(i => i.Name);
 
             List<DateTime> days = new List<DateTime>();
             // One label and one day per calendar day from start to end inclusive; if end is before
@@ -33,17 +31,17 @@ namespace CALRIBEX.LANVARO.Meta.Reporting
                 decimal total = 0;
                 // The query is not materialised, so each pass over it re-runs the query, once per
                 // day and once more for the total.
-                foreach (var asset in assets)
+                foreach (var liability in liabilities)
                 {
-                    total += asset.GetBalanceOnDay(day);
+                    total += liability.GetBalanceOnDay(day);
                 }
                 dataSet.AddValue((double)total);
             }
 
             // The headline total is the balance on the last day only, not a sum across days.
-            foreach (var asset in assets)
+            foreach (var liability in liabilities)
             {
-                report.TotalAmount += (double)asset.GetBalanceOnDay(end);
+                report.TotalAmount += (double)liability.GetBalanceOnDay(end);
             }
 
             return report;

@@ -13,17 +13,16 @@ namespace CALRIBEX.LANVARO.Meta.Reporting
             Report report = new Report();
             report.ValueFormatString = "{0:C0}";
 
-            // Only liability ledgers are selected, despite the asset naming.
-            var assets = EntityStore.Query<Ledger>().Where(i => i.Type.IsLiability).OrderBy(i => i.Name);
+            var liabilities = EntityStore.Query<Ledger>().Where(i => i.Type.IsLiability).OrderBy(i => i.Name);
 
             // One single-value data set per ledger, holding its balance on end; the total is their
             // sum.
-            foreach (var asset in assets)
+            foreach (var liability in liabilities)
             {
-                var dataSet = report.AddDataSet(asset.Name);
-                var total = (double)asset.GetBalanceOnDay(end);
-                dataSet.AddValue(total);
-                report.TotalAmount += total;
+                var dataSet = report.AddDataSet(liability.Name);
+                var balance = (double)liability.GetBalanceOnDay(end);
+                dataSet.AddValue(balance);
+                report.TotalAmount += balance;
             }
 
             return report;
