@@ -79,13 +79,11 @@ namespace CALRIBEX.LANVARO.Meta.Module.Accounting
 				decimal amount = 0;
 				decimal previousAmount = 0;
 
-				// In this method amount holds the previous year's sum and previousAmount holds the
-				// current year's sum.
 				if (previousActivityPayments.Count() > 0)
-					amount = previousActivityPayments.SelectMany(i => i.Payments).Sum(i => i.ReceivedAmount);
+					previousAmount = previousActivityPayments.SelectMany(i => i.Payments).Sum(i => i.ReceivedAmount);
 
 				if (activityPayments.Count() > 0)
-					previousAmount = activityPayments.SelectMany(i => i.Payments).Sum(i => i.ReceivedAmount);
+					amount = activityPayments.SelectMany(i => i.Payments).Sum(i => i.ReceivedAmount);
 
 				// An activity whose sums are zero or negative in both years gets no cells, though
 				// its row has already been added.
@@ -94,15 +92,13 @@ namespace CALRIBEX.LANVARO.Meta.Module.Accounting
 					row.AddCell(activity.Name);
 					// The previous-year value goes in the first numeric column, matching the
 					// header order from CreateTable.
-					row.AddCell(String.Format("{0:C0}", amount)).Style.SetHorizontalAlign(HorizontalAlign.Right);
 					row.AddCell(String.Format("{0:C0}", previousAmount)).Style.SetHorizontalAlign(HorizontalAlign.Right);
+					row.AddCell(String.Format("{0:C0}", amount)).Style.SetHorizontalAlign(HorizontalAlign.Right);
 				}
 
 				// Calculate the total amount
-				previousTotalAmount += amount;
-				// The totals cross over again, so totalAmount ends up as the current year and
-				// previousTotalAmount as the previous year, which is what the caller expects.
-				totalAmount += previousAmount;
+				previousTotalAmount += previousAmount;
+				totalAmount += amount;
 			}
 
 			TableRow totalRow = table.AddRow();
@@ -120,8 +116,7 @@ namespace CALRIBEX.LANVARO.Meta.Module.Accounting
 		}
 
 		/// <summary>
-		/// Works like RenderRevenue but sums TransferAmount over expenses, and here amount and
-		/// previousAmount match their years directly.
+		/// Works like RenderRevenue but sums TransferAmount over expenses.
 		/// </summary>
 		private void RenderExpenses(Control container, out decimal totalAmount, out decimal previousTotalAmount)
 		{
@@ -199,44 +194,44 @@ namespace CALRIBEX.LANVARO.Meta.Module.Accounting
 			container.Controls.Add(table);
 
 			// Grab expenses
-			var retrievedExpenses = Expense.GetExpenses(_start, _end)
+			var liabilities = Expense.GetExpenses(_start, _end)
 				.Where(i => i.Activity.OrganisationalUnit.Organisation == _organisation)
 				.ToList()
 				.SelectMany(i => i.Liabilities)
 				.Where(i => i.Liability.ExportSettings != null && i.Liability.ExportSettings.IncludeInTaxReport);
 
-			var previousRetrievedExpenses = Expense.GetExpenses(_previousStart, _previousEnd)
+			var previousLiabilities = Expense.GetExpenses(_previousStart, _previousEnd)
 				.Where(i => i.Activity.OrganisationalUnit.Organisation == _organisation)
 				.ToList()
 				.SelectMany(i => i.Liabilities)
 				.Where(i => i.Liability.ExportSettings != null && i.Liability.ExportSettings.IncludeInTaxReport);
 
-			var activities = new List<Ledger>();
+			var ledgers = new List<Ledger>();
 
-			activities.AddRange(retrievedExpenses.Select(i => i.Liability).Distinct());
-			activities.AddRange(previousRetrievedExpenses.Select(i => i.Liability).Distinct());
+			ledgers.AddRange(liabilities.Select(i => i.Liability).Distinct());
+			ledgers.AddRange(previousLiabilities.Select(i => i.Liability).Distinct());
 
 			// Each ledger is listed once, ordered by name, even when it has liabilities in both
 			// years.
-			foreach (var activity in activities.Distinct().OrderBy(i => i.Name))
+			foreach (var ledger in ledgers.Distinct().OrderBy(i => i.Name))
 			{
 				decimal amount = 0;
 				decimal previousAmount = 0;
 
-				var previousActivityExpenses = previousRetrievedExpenses.Where(i => i.Liability == activity).ToList();
-				var activityExpenses = retrievedExpenses.Where(i => i.Liability == activity).ToList();
+				var previousLedgerLiabilities = previousLiabilities.Where(i => i.Liability == ledger).ToList();
+				var ledgerLiabilities = liabilities.Where(i => i.Liability == ledger).ToList();
 
-				if (previousActivityExpenses.Count() > 0)
-					previousAmount = previousActivityExpenses.Sum(i => i.Amount);
+				if (previousLedgerLiabilities.Count() > 0)
+					previousAmount = previousLedgerLiabilities.Sum(i => i.Amount);
 
-				if (activityExpenses.Count() > 0)
-					amount = activityExpenses.Sum(i => i.Amount);
+				if (ledgerLiabilities.Count() > 0)
+					amount = ledgerLiabilities.Sum(i => i.Amount);
 
 				if (amount > 0 || previousAmount > 0)
 				{
 					var row = table.AddRow();
 
-					row.AddCell(activity.Name);
+					row.AddCell(ledger.Name);
 					row.AddCell(String.Format("{0:C0}", previousAmount)).Style.SetHorizontalAlign(HorizontalAlign.Right);
 					row.AddCell(String.Format("{0:C0}", amount)).Style.SetHorizontalAlign(HorizontalAlign.Right);
 				}
@@ -379,19 +374,10 @@ namespace CALRIBEX.LANVARO.Meta.Module.Accounting
 				firstPage.Controls.Add(headerBlock);
 
 				DocumentPage secondPage = document.AddPage();
-				// These start at zero, but each Render method assigns them through its out
-				// parameters before RenderTotals reads them.
-				var revenue = 0.0m;
-				var previousRevenue = 0.0m;
-				decimal expenses = 0.0m;
-				decimal previousExpenses = 0.0m;
 
-				decimal taxes = 0.0m;
-				decimal previousTaxes = 0.0m;
-
-				RenderRevenue(secondPage, out revenue, out previousRevenue);
-				RenderExpenses(secondPage, out expenses, out previousExpenses);
-				RenderTaxes(secondPage, out taxes, out previousTaxes);
+				RenderRevenue(secondPage, out decimal revenue, out decimal previousRevenue);
+				RenderExpenses(secondPage, out decimal expenses, out decimal previousExpenses);
+				RenderTaxes(secondPage, out decimal taxes, out decimal previousTaxes);
 
 				RenderTotals(secondPage, revenue, expenses, taxes, previousRevenue, previousExpenses, previousTaxes);
 
