@@ -113,11 +113,11 @@ namespace CALRIBEX.LANVARO.Meta.Module.Accounting
             {
                 // Outflows sum the transfer amount, the amount actually paid out, rather than the
                 // gross Amount on each line.
-                var revenue = group.Sum( i => i.TransferAmount );
-                tally += revenue;
+                var outflow = group.Sum( i => i.TransferAmount );
+                tally += outflow;
                 TableRow row = table.AddRow();
                 row.AddCell( group.Key.Name );
-                row.AddCell( $"{revenue:C0}" ).Style.SetHorizontalAlign( HorizontalAlign.Right );
+                row.AddCell( $"{outflow:C0}" ).Style.SetHorizontalAlign( HorizontalAlign.Right );
             }
 
             return tally;
