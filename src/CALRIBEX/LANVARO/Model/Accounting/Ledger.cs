@@ -215,23 +215,21 @@ namespace CALRIBEX.LANVARO.Model.Accounting
             {
                 var lines = new List<object>();
 
-                mutations.FirstOrDefault();
-
                 // The opening row shows the balance at the close of the day before start, so the
                 // running balance below continues from it.
-                var start_balance = this.GetBalanceOnDay(start.Date.AddDays(-1));
+                var startBalance = this.GetBalanceOnDay(start.Date.AddDays(-1));
 
-                IDictionary<string, object> h2 = new ExpandoObject();
-                h2.Add("Journal", string.Empty);
-                h2.Add("Date", string.Empty);
-                h2.Add("OffsetAccount", string.Empty);
-                h2.Add("In", string.Empty);
-                h2.Add("Out", string.Empty);
-                h2.Add("Balance", (int)start_balance);
-                h2.Add("Description", "Start balance");
-                lines.Add(h2);
+                IDictionary<string, object> startRow = new ExpandoObject();
+                startRow.Add("Journal", string.Empty);
+                startRow.Add("Date", string.Empty);
+                startRow.Add("OffsetAccount", string.Empty);
+                startRow.Add("In", string.Empty);
+                startRow.Add("Out", string.Empty);
+                startRow.Add("Balance", (int)startBalance);
+                startRow.Add("Description", "Start balance");
+                lines.Add(startRow);
 
-                decimal runningBalance = start_balance;
+                decimal runningBalance = startBalance;
                 foreach (var item in mutations)
                 {
                     string description = item.Remarks;
@@ -240,15 +238,15 @@ namespace CALRIBEX.LANVARO.Model.Accounting
                         description = item.Origin.Description;
                     }
 
-                    IDictionary<string, object> h = new ExpandoObject();
+                    IDictionary<string, object> row = new ExpandoObject();
 
                     if (item.Origin != null)
                     {
-                        h.Add("Journal", item.Origin.MutationID);
+                        row.Add("Journal", item.Origin.MutationID);
                     }
                     else
                     {
-                        h.Add("Journal", string.Empty);
+                        row.Add("Journal", string.Empty);
                     }
 
                     // The running balance moves as Balance does: liability, revenue and equity
@@ -256,16 +254,16 @@ namespace CALRIBEX.LANVARO.Model.Accounting
                     runningBalance = runningBalance+(Type != null && (Type.IsLiability || Type.IsRevenue || Type.IsEquity) ? item.Credit - item.Debit : item.Debit - item.Credit);
                     // Dates use a day-month-year pattern without leading zeros, for example
                     // 5-3-2024.
-                    h.Add("Date", string.Format("{0:d-M-yyyy}", item.FiledDate));
-                    h.Add("OffsetAccount", item.OffsetAccount.Name);
+                    row.Add("Date", string.Format("{0:d-M-yyyy}", item.FiledDate));
+                    row.Add("OffsetAccount", item.OffsetAccount.Name);
                     // Amounts are cast to int, which truncates the fraction toward zero: 12.75 is
                     // written as 12.
-                    h.Add("In", (int)item.Debit);
-                    h.Add("Out", (int)item.Credit);
-                    h.Add("Balance", (int)runningBalance);
-                    h.Add("Description", description);
+                    row.Add("In", (int)item.Debit);
+                    row.Add("Out", (int)item.Credit);
+                    row.Add("Balance", (int)runningBalance);
+                    row.Add("Description", description);
 
-                    lines.Add(h);
+                    lines.Add(row);
                 }
                 using (var writer = new StringWriter())
                 {
@@ -276,9 +274,7 @@ namespace CALRIBEX.LANVARO.Model.Accounting
                         csv.WriteRecords(lines);
                         // The CSV is read from the writer while the CsvWriter is still open;
                         // WriteRecords has already written every record by this point.
-                        var value = writer.ToString();
-
-                        return new FileContent(name: "export.csv", bytes: Encoding.UTF8.GetBytes(value));
+                        return new FileContent(name: "export.csv", bytes: Encoding.UTF8.GetBytes(writer.ToString()));
                     }
                 }
             }
