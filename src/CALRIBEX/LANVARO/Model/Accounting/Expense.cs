@@ -36,7 +36,7 @@ namespace CALRIBEX.LANVARO.Model.Accounting
         [ModelExport]
         public static FileContent ExportOpenGroupedByCreditor()
         {
-            var lst = new System.Collections.Generic.List<dynamic>();
+            var rows = new System.Collections.Generic.List<dynamic>();
             // Only expenses that are still Open or Processing and have a creditor are exported;
             // their transfer amounts are summed per creditor, so one row stands for one bank
             // transfer.
@@ -69,18 +69,16 @@ namespace CALRIBEX.LANVARO.Model.Accounting
                         row.AccountNumber = null;
                     }
                     row.TransferAmount = toPay;
-                    lst.Add(row);
+                    rows.Add(row);
                 }
             }
-            String csv = null;
             // The invariant culture keeps the decimal separator a dot in the exported amounts
             // whatever the server culture is.
             using (var writer = new StringWriter())
             using (var csvWriter = new CsvHelper.CsvWriter(writer, System.Globalization.CultureInfo.InvariantCulture, false))
             {
-                csvWriter.WriteRecords(lst);
-                csv = writer.ToString();
-                return new FileContent("export.csv", Encoding.UTF8.GetBytes(csv));
+                csvWriter.WriteRecords(rows);
+                return new FileContent("export.csv", Encoding.UTF8.GetBytes(writer.ToString()));
             }
         }
 
@@ -392,7 +390,7 @@ namespace CALRIBEX.LANVARO.Model.Accounting
 
                 // Apply tax rules
                 if (expense.Category.Settings != null && (paidWith.Settings == null || !paidWith.Settings.IsHidden) && expense.Category.Settings.ExpenseTaxRule != null)
-                    expense.Category.Settings.ExpenseTaxRule.Apply((IActivity)Activity, Creditor, this, expense.TaxBase, Description);
+                    expense.Category.Settings.ExpenseTaxRule.Apply(Activity, Creditor, this, expense.TaxBase, Description);
 
                 // Apply other costs
                 if (expense.Category.OtherCosts != null)
@@ -489,7 +487,7 @@ namespace CALRIBEX.LANVARO.Model.Accounting
         {
             // The old status is captured before the reset, so the declarer is told only when an
             // expense that had been finalized is reopened.
-            var wasFinalized = Status.Status;
+            var previousStatus = Status.Status;
             // Removing every ledger entry for this expense and clearing PaidWith lets Process or
             // Approve book it again from the start.
             Ledger.RemoveFromLedger(this);
@@ -498,7 +496,7 @@ namespace CALRIBEX.LANVARO.Model.Accounting
             // The item transfer amounts are kept, so a save keeps the old figures and does not
             // recalculate them.
             EntityHelper.Save(this, false);
-            if (wasFinalized == JournalStatus.Finalized && Status.ReceivedBy != null && !String.IsNullOrEmpty(Status.MessageID))
+            if (previousStatus == JournalStatus.Finalized && Status.ReceivedBy != null && !String.IsNullOrEmpty(Status.MessageID))
                 new CALRIBEX.LANVARO.Api.Telegram.Client.TelegramClient(Status.ReceivedBy.ApiKey).ReplyTo(Status.MessageID, CALRIBEX.LANVARO.Meta.Resources.Message.ExpenseReEvaluating);
         }
 

@@ -148,32 +148,32 @@ namespace CALRIBEX.LANVARO.Model.Accounting
         {
             get
             {
-                var ret = new List<TransationInformation>();
+                var mutations = new List<TransationInformation>();
                 if (this.IsSaved)
                 {
                     // Only rows with zero credit are listed, so each booking appears once, from
                     // its debit side.
-                    foreach (var mut in LedgerMutation.GetMutations(this).Where(i => i.Credit == 0))
+                    foreach (var mutation in LedgerMutation.GetMutations(this).Where(i => i.Credit == 0))
                     {
-                        var transation = new TransationInformation();
-                        transation.FiledDate = mut.FiledDate;
+                        var transfer = new TransationInformation();
+                        transfer.FiledDate = mutation.FiledDate;
                         // On an asset ledger the money flows from the offset account into the
                         // ledger. Otherwise the direction is reversed.
-                        if (mut.Ledger.Type.IsAsset)
+                        if (mutation.Ledger.Type.IsAsset)
                         {
-                            transation.From = mut.OffsetAccount;
-                            transation.To = mut.Ledger;
+                            transfer.From = mutation.OffsetAccount;
+                            transfer.To = mutation.Ledger;
                         }
                         else
                         {
-                            transation.From = mut.Ledger;
-                            transation.To = mut.OffsetAccount;
+                            transfer.From = mutation.Ledger;
+                            transfer.To = mutation.OffsetAccount;
                         }
-                        transation.Amount = mut.Debit > 0 ? mut.Debit : mut.Credit;
-                        ret.Add(transation);
+                        transfer.Amount = mutation.Debit > 0 ? mutation.Debit : mutation.Credit;
+                        mutations.Add(transfer);
                     }
                 }
-                return ret;
+                return mutations;
             }
         }
 
