@@ -199,7 +199,7 @@ namespace CALRIBEX.LANVARO.Meta.Reporting
 
                 // Ledgers with a zero or negative total are left out, so an empty dictionary means
                 // no positive tax in the range.
-                if (total > (decimal)0)
+                if (total > 0)
                 {
                     tax.Add(ledger, total);
                 }
