@@ -34,8 +34,6 @@ namespace CALRIBEX.LANVARO.Model.Accounting
                 // of 100.
                 if ( Category != null && Category.Settings != null && Category.Settings.HasVat )
                 {
-                    // If VatRate is an integer type the division by 100 truncates the divisor to 1
-                    // for every rate under 100.
                     return Amount / ( ( 100 + Category.Settings.VatRate ) / 100 );
                 }
                 return Amount;

@@ -47,7 +47,6 @@ namespace CALRIBEX.LANVARO.Model.Accounting
             var appliedTaxes = activity.GetAppliedTaxes().ToList();
 
             var incomeTaxesPercentage = this.IncomeTaxes.Where(i => appliedTaxes.Contains(i.Tax) && i.PriceIncludedTax).Sum(i => i.Tax.Rates.Rate);
-            // A decimal literal is not needed here, because the rate sum is already decimal.
             return amount / ((100 + incomeTaxesPercentage) / 100);
         }
 
