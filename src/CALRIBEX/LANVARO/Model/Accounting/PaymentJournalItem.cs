@@ -43,8 +43,7 @@ namespace CALRIBEX.LANVARO.Model.Accounting
 
         public override string ToString()
         {
-            // The format arguments are swapped, so the amount comes first, as in "€10 on Sales".
-            return String.Format("{1:C0} on {0}", this.Category, this.ReceivedAmount);
+            return String.Format("{0:C0} on {1}", this.ReceivedAmount, this.Category);
         }
     }
 }
