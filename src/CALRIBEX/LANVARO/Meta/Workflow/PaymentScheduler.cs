@@ -12,9 +12,9 @@ namespace CALRIBEX.LANVARO.Meta.Workflow
     {
         public Task Apply()
         {
-            foreach (GeneralActivity ga in EntityStore.Query<GeneralActivity>())
+            foreach (GeneralActivity activity in EntityStore.Query<GeneralActivity>())
             {
-                ga.EnsurePaymentsScheduled();
+                activity.EnsurePaymentsScheduled();
             }
 
             // Nothing here is awaited, so an already completed task is returned.

@@ -29,10 +29,9 @@ namespace CALRIBEX.LANVARO.Model.Accounting
         {
             if (this.ScheduledPayments != null)
             {
-                foreach (var i in ScheduledPayments)
-                    i.EnsureScheduled(this);
+                foreach (var payment in ScheduledPayments)
+                    payment.EnsureScheduled(this);
 
-                // The false argument is passed to this save.
                 EntityHelper.Save(this, false);
             }
         }
