@@ -4,6 +4,7 @@ using CALRIBEX.LANVARO.Model;
 using CALRIBEX.LANVARO.Model.Accounting;
 using CALRIBEX.LANVARO.Model.Telegram;
 using CALRIBEX.LANVARO.Meta.Security.Filter.Accounting;
+using CALRIBEX.LANVARO.Meta.Module;
 
 
 namespace CALRIBEX.LANVARO.Meta.Bot.DocumentProcessor
@@ -23,13 +24,13 @@ namespace CALRIBEX.LANVARO.Meta.Bot.DocumentProcessor
         public void Process( IChannel channel, Message message )
         {
             Model.Telegram.Bot bot = Model.Telegram.Bot.GetByName( message.Bot );
-            var query = EntityStore.Query<GeneralActivity>().Where(i => i.ExpenseManagement.VirtualAssistant.Name == message.Bot);
+            var activities = EntityStore.Query<GeneralActivity>().Where(i => i.ExpenseManagement.VirtualAssistant.Name == message.Bot);
             Expense expense = new Expense();
             // The activity is set only when exactly one activity uses this bot; otherwise it stays
             // empty for later assignment.
-            if (query.Count() == 1)
+            if (activities.Count() == 1)
             {
-                expense.Activity = query.Single();
+                expense.Activity = activities.Single();
             }
             expense.Description = message.Text;
             expense.Declarer = GetDeclarer( message.Sender );
@@ -60,7 +61,7 @@ namespace CALRIBEX.LANVARO.Meta.Bot.DocumentProcessor
             EntityHelper.Save( expense, false );
             channel.Reply( string.Format( Resources.Message.ExpenseAdded, expense.MutationID ) );
             
-            Application.Current.ChannelManager.Broadcast( "accountant", expense, $"{expense.Declarer} added a new expense" );
+            Application.Current.ChannelManager.Broadcast( AccountingModule.ACCOUNTANT_PROFILE, expense, $"{expense.Declarer} added a new expense" );
         }
     }
 }
