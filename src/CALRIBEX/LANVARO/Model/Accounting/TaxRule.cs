@@ -80,8 +80,8 @@ namespace CALRIBEX.LANVARO.Model.Accounting
 
             if (this.WithholdingTaxes != null)
             {
-                var witholdingTaxes = this.WithholdingTaxes.Where(i => appliedTaxes.Contains(i));
-                foreach (var tax in witholdingTaxes)
+                var withholdingTaxes = this.WithholdingTaxes.Where(i => appliedTaxes.Contains(i));
+                foreach (var tax in withholdingTaxes)
                 {
                     // With a null creditor nothing is withheld.
                     if (tax.CanApply(creditor))
