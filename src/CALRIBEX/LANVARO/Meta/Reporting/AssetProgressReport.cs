@@ -27,10 +27,10 @@ namespace CALRIBEX.LANVARO.Meta.Reporting
 
             // One label and one value per day, both ends inclusive; if end is before start, the chart
             // is empty.
-            for (var i = start.Date; i <= end.Date; i = i.AddDays(1))
+            for (var day = start.Date; day <= end.Date; day = day.AddDays(1))
             {
-                report.AddLabel(i.ToString("d MMMM"));
-                days.Add(i.Date);
+                report.AddLabel(day.ToString("d MMMM"));
+                days.Add(day.Date);
             }
 
             var dataSet = report.AddDataSet("Assets");
