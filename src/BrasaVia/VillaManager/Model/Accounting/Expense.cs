@@ -155,33 +155,33 @@ public class Expense : Journal
         {
             if (Status is { Status: JournalStatus.Finalized })
             {
-                decimal rst = 0;
+                decimal amount = 0;
                 if (Expenses != null && Expenses.Count() > 0)
                 {
-                    rst += Expenses.Sum(i => i.TransferAmount);
+                    amount += Expenses.Sum(i => i.TransferAmount);
                 }
 
                 if (Liabilities != null && Liabilities.Count() > 0)
                 {
-                    rst += Liabilities.Sum(i => i.Amount);
+                    amount += Liabilities.Sum(i => i.Amount);
                 }
 
-                return rst;
+                return amount;
             }
             else
             {
-                decimal rst = 0;
+                decimal amount = 0;
                 if (Expenses != null && Expenses.Count() > 0)
                 {
-                    rst += Expenses.Sum(i => i.TransferAmount);
+                    amount += Expenses.Sum(i => i.TransferAmount);
                 }
 
                 if (Liabilities != null && Liabilities.Count() > 0)
                 {
-                    rst += Liabilities.Sum(i => i.Amount);
+                    amount += Liabilities.Sum(i => i.Amount);
                 }
 
-                return rst;
+                return amount;
             }
         }
     }

@@ -209,7 +209,7 @@ public class Payment : Journal
     /// </summary>
     private void ApproveInternal(Ledger ledger, Ledger receivedBy)
     {
-        foreach (var pji in Payments)
+        foreach (var item in Payments)
         {
             // Add to workin ref (sales) ledger
 
@@ -218,20 +218,20 @@ public class Payment : Journal
                 ledger,
                 receivedBy,
                 Status.ReceivedDate.Value,
-                pji.ReceivedAmount,
+                item.ReceivedAmount,
                 Description);
 
             // Tax calculation if enabled.
             if(Owner.CalculateTaxes()
-                && pji.Category.Settings != null
+                && item.Category.Settings != null
                 && !receivedBy.Settings.IsHidden
-                && pji.Category.Settings.IncomeTaxRule != null)
+                && item.Category.Settings.IncomeTaxRule != null)
             {
                 // Tax is computed on the gross amount, while the booking above uses the received
                 // amount.
-                pji.Category.Settings.IncomeTaxRule.Apply(
+                item.Category.Settings.IncomeTaxRule.Apply(
                     this,
-                    pji.GrossAmount,
+                    item.GrossAmount,
                     Description);
             }
         }

@@ -9,11 +9,11 @@ namespace CALRIBEX.LANVARO.Meta.Workflow
     {
         public Task Apply()
         {
-            foreach (Ledger l in EntityStore.Query<Ledger>())
+            foreach (Ledger ledger in EntityStore.Query<Ledger>())
             {
                 // Runs once per ledger from the query; the true flag's effect lies inside
                 // CalculateBalance and is not shown here.
-                LedgerMutation.CalculateBalance(l, true);
+                LedgerMutation.CalculateBalance(ledger, true);
 
             }
             // All work above is synchronous, so an already-completed task is returned.
